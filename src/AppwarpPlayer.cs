@@ -5,9 +5,6 @@ using com.shephertz.app42.gaming.multiplayer.client;
 using com.shephertz.app42.gaming.multiplayer.client.events;
 using com.shephertz.app42.gaming.multiplayer.client.command;
 using com.shephertz.app42.gaming.multiplayer.client.listener;
-using com.shephertz.app42.gaming.multiplayer.client.message;
-using com.shephertz.app42.gaming.multiplayer.client.transformer;
-using RenmeNo.DataSystem;
 
 public class AppwarpPlayer : MonoBehaviour {
 	

@@ -1,7 +1,6 @@
 using System;
 using RenmeNo;
 using RenmeNo.GameStateMachine;
-using RenmeNo.ScreenUtils;
 using Pathfinding;
 using UnityEngine;
 using Random = UnityEngine.Random;

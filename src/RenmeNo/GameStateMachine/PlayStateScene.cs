@@ -1,5 +1,4 @@
 using RenmeNo.GameStateMachine;
-using RenmeNo.Utility;
 using UnityEngine;
 using System.Collections;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RenmeNo.Utility;
 
 namespace RenmeNo.GameStateMachine {
 
