@@ -30,4 +30,29 @@ public static class Play
 		Start(prefsFile);
 		return Do("click Play");
 	}
+
+	// A new game on the given difficulty (1 Normal, 2 Advanced, 3 Monster), after its first second.
+	public static string NewGame(int difficulty = 1, int inputIF = 0) {
+		Menu();
+		PlayerPrefs.SetInt("GameDiffLevel", difficulty);
+		PlayerPrefs.SetInt("InputIF", inputIF);
+		return Do("click New Game", "wait 1");
+	}
+
+	// From the main menu: Continue Game at the given saved level (New Game for the first), after its first second.
+	public static string Continue(int level) {
+		PlayerPrefs.SetInt("GamePlayLevel", level);
+		return Do("wait 0.02", level == 1 ? "click New Game" : "click Continue Game", "wait 1");
+	}
+
+	public static PlayerCharacter Player {
+		get { return PlayerCharacter.getInstance(); }
+	}
+}
+
+// The touch controls of a level, at the GUITextures' places on the 1280x720 screen.
+public static class Touches
+{
+	public const string Fire = "touch 9 Began 1024 144";
+	public const string Jump = "touch 8 Began 1152 216";
 }

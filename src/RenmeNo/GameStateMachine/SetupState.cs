@@ -39,6 +39,7 @@ namespace RenmeNo.GameStateMachine
 		
 			Debug.Log("Constructing SetupState");
 			manager = managerRef;
+			playerCharacter = manager.gameDataRef.getCurrentPlayerCharacter();
 			
 			if (Application.loadedLevelName != "HHLevel0") {
 				Application.LoadLevel ("HHLevel0");
