@@ -66,6 +66,9 @@ public static class Levels
 		data.guiSkin = new GUISkin();
 		data.guiSkin.customStyles = new GUIStyle[] { new GUIStyle() { name = "bannerStyle" }, new GUIStyle() { name = "bigBannerStyle" } };
 
+		// The menu holds the Player too (after GameData, which his scripts read as they wake), so the
+		// menu's New Game and Continue Game find him.
+		Player(GrenadePrefab());
 		Make("StateManager", null, Vector3.zero).AddComponent<StateManager>();
 
 		GameObject warp = Make("AppWarp", null, Vector3.zero);
@@ -98,12 +101,9 @@ public static class Levels
 		return grenade;
 	}
 
-	static void BuildPlay(bool online) {
-		GameObject grenade = GrenadePrefab();
-		GameObject rubble = Engine.NewPrefab("Rubble");
-		GameObject smoke = Engine.NewPrefab("Smoke");
-
-		// The player comes first: a later level's copy destroys itself before the rest wakes.
+	// Every level holds a Player; the first one lives on, and a later level's copy destroys itself
+	// before the rest of its scripts wake, so it comes first.
+	static void Player(GameObject grenade) {
 		GameObject player = Make("Player", "Player", new Vector3(0, 1, 0));
 		player.layer = 8;
 		player.AddComponent<PlayerCharacter>();
@@ -123,6 +123,14 @@ public static class Levels
 		player.AddComponent<FPSInputController>().projectile = grenade;
 		player.AddComponent<MouseLook>().axes = MouseLook.RotationAxes.MouseX;
 		player.AddComponent<AppwarpPlayer>().enabled = false;
+	}
+
+	static void BuildPlay(bool online) {
+		GameObject grenade = GrenadePrefab();
+		GameObject rubble = Engine.NewPrefab("Rubble");
+		GameObject smoke = Engine.NewPrefab("Smoke");
+
+		Player(grenade);
 
 		if (online) {
 			Make("MPSceneSetup", null, Vector3.zero).AddComponent<MPSceneSetup>();

@@ -159,6 +159,18 @@ public class LevelTests
 		Assert.Equal(0, Play.Player.score);
 	}
 
+	[Fact]
+	public void ContinueGameAfterARestartResumesTheSavedLevelWithTheSavedScore() {
+		Play.NewGame();
+		Win();
+		int saved = PlayerPrefs.GetInt("GamePlayScore");
+		string prefs = Play.prefs;
+		Play.Do("quit");
+		Play.Menu(prefs);
+		Assert.StartsWith("---- HHLevel2\n", Play.Do("click Continue Game", "wait 1"));
+		Assert.Equal(saved, Play.Player.score);
+	}
+
 	[Theory]
 	[InlineData(1, "First")]
 	[InlineData(2, "Second")]
