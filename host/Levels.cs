@@ -141,7 +141,8 @@ public static class Levels
 		GameObject bot = Make("ChickenBot", null, new Vector3(0, 1, 40));
 		bot.AddComponent<UnityReferenceHelper>();
 		bot.AddComponent<Seeker>();
-		Box<CharacterController>(bot, new Vector3(1, 1.6f, 1));
+		// The bot's own gravity stands its pivot 0.2 above the ground: its body rises from its feet.
+		Box<CharacterController>(bot, new Vector3(1, 1.6f, 1)).center = new Vector3(0, 0.8f, 0);
 		Make("GallinaBot", null, new Vector3(0, 1, 40), bot.transform).AddComponent<Animator>();
 		bot.AddComponent<NPCChickenController>().grenade = grenade;
 
@@ -149,7 +150,7 @@ public static class Levels
 		Make("BotSpawnPoint", "BotSpawnPoint", new Vector3(40, 1, 40));
 		Make("BotSpawnPoint", "BotSpawnPoint", new Vector3(-40, 1, -40));
 		Make("PlayerSpawnPoint", "PlayerSpawnPoint", new Vector3(0, 1, 0));
-		Vector3[] wanderPoints = { new Vector3(30, 1, 30), new Vector3(-30, 1, 30), new Vector3(30, 1, -30), new Vector3(-30, 1, -30), new Vector3(0, 1, 25) };
+		Vector3[] wanderPoints = { new Vector3(30, 1, 30), new Vector3(-30, 1, 30), new Vector3(30, 1, -30), new Vector3(-30, 1, -30), new Vector3(0, 1, 25), new Vector3(0, 1, -25) };
 		foreach (Vector3 point in wanderPoints) {
 			Make("WandarPoint", "WandarPoint", point);
 		}

@@ -393,19 +393,19 @@ protected override void FSMFixedUpdate()
 	}
 
 	/// <summary>
-	/// One round is spent on every call, even when the cooldown blocks the launch. Reaching zero
-	/// refills through reloadGrenadeLauncher.
+	/// One round is spent on each grenade that leaves, once the cooldown allows a launch; the sixth
+	/// empties the launcher and refills it through reloadGrenadeLauncher.
 	/// </summary>
 	public void ShootBullet()
 	{
-		ammo--;
-		if(ammo <= 0)
-		{
-			reloadGrenadeLauncher();
-		}
-
 		if (elapsedTime >= shootRate)
 		{
+			ammo--;
+			if(ammo <= 0)
+			{
+				reloadGrenadeLauncher();
+			}
+
 			//Instantiate the grenade
 
 			GameObject bulletGO = (GameObject)Instantiate(grenade, transform.position + transform.rotation * grenadeDisplacement, transform.rotation);
