@@ -412,7 +412,7 @@ protected override void FSMFixedUpdate()
 
 			Vector3 intentDesti = playerTransform.position - this.transform.position;
 			float riser = calculateBallsiticArcNormalizedRiser(this.transform.position, playerTransform.position, grenadeSpeed);
-			bulletGO.rigidbody.velocity = new Vector3(intentDesti.x, riser, intentDesti.z) * grenadeSpeed;
+			bulletGO.rigidbody.velocity = new Vector3(intentDesti.x, riser, intentDesti.z).normalized * grenadeSpeed;
 			//Ignore the collision between the bullet and the enemy
 			Physics.IgnoreCollision(bulletGO.collider, collider);
 

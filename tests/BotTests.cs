@@ -107,6 +107,8 @@ public class BotTests
 				throws.Add(step);
 				Assert.InRange(new Vector2(toPlayer.x, toPlayer.z).magnitude, 0, 5);
 				Assert.InRange(Vector3.Angle(bot.transform.forward, new Vector3(toPlayer.x, 0, toPlayer.z)), 0, 5);
+				// lobbed at the arc's speed of 20
+				Assert.InRange(((Grenade[])Object.FindObjectsOfType(typeof(Grenade))).Max(g => g.rigidbody.velocity.magnitude), 19, 21);
 			}
 			// The reload comes with the sixth throw, not before.
 			Assert.Equal(throws.Count == 6 && throws.Last() == step, animator.GetBool("grenadereload"));
