@@ -269,7 +269,7 @@ public class AppwarpInit : MonoBehaviour
 			!msg.StartsWith("GO_MSG") && !msg.StartsWith("RESPAWN_") && !msg.StartsWith("TIME_") && !msg.Equals("I_WIN") && !msg.Equals("I_LOSE") &&
 			!msg.StartsWith("PLAY_WITH_ME_") && !msg.StartsWith("TARGET_HIT_") && !msg.StartsWith("JUMP_") && !msg.StartsWith("RELOAD_") && !msg.StartsWith("FIRE_") &&
 			!msg.Equals("UPDATE_SCORE") && !msg.Equals("I_DIE") && !msg.StartsWith("READY2PLAY_") && !msg.StartsWith("START_PLAY") &&
-			!msg.StartsWith("END_PLAY") && !msg.StartsWith("REMOTEHIT_"))
+			!msg.StartsWith("END_PLAY") && !msg.StartsWith("REMOTEHIT_") && !msg.StartsWith("ROOMMSTR_") && !msg.Equals("UPDATE_HEALTH"))
 			MPSetupState.chatMsg=msg+"\n"+MPSetupState.chatMsg;											
 	}
 	
@@ -309,7 +309,7 @@ public class AppwarpInit : MonoBehaviour
 		Debug.Log("MPPlayStateScene.targets count : " + MPPlayStateScene.targets.Count);
 		
 		foreach(DictionaryEntry entry in MPPlayStateScene.targets) {		
-			counter++;
+			counter = (int)entry.Key;
 			if(!MPPlayStateScene.currentRoomProperties.ContainsKey("targetDamage"+counter))
 				continue;
 			Target target = (Target)entry.Value;

@@ -52,7 +52,7 @@ public class Grenade : MonoBehaviour {
 						if (GameData.getInstance().isMultiPlayer)
 							if ((((Component)(hit.rigidbody)).gameObject.tag == "RemotePlayer") &&
 							   !((Object)(((Component)(hit.rigidbody)).gameObject)).name.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))	&&
-						     	playerName.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))
+						     	playerName != null && playerName.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))
 						     )
 							{	
 							// Remote hits are sent only when this client threw the grenade and the

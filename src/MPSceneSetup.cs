@@ -92,6 +92,7 @@ public class MPSceneSetup : MonoBehaviour {
 				elapsedRespawnTime += Time.deltaTime;
 				if (gameDataRef.activeBotsHT.Count < gameDataRef.getGameRule ().Numbot) {
 						if (elapsedRespawnTime > minRespawnInterval) {
+								instantiateRandomBot ();
 								elapsedRespawnTime = 0;
 						}
 				}		

@@ -1,6 +1,7 @@
 // Stand-in for the AppWarp client (not the real AppWarp SDK): each request is carried out at once on the
 // in-process stand-in server (Server.cs); the answers and notifications wait in the client's queue and reach
-// its registered listeners when its Update() runs. Stand-in only: NewClient, DropConnection, ResetServer.
+// its registered listeners at its second Update() after (a round trip). Stand-in only: NewClient, DropConnection,
+// ResetServer.
 using System;
 using System.Collections.Generic;
 using com.shephertz.app42.gaming.multiplayer.client.command;
@@ -26,7 +27,8 @@ namespace com.shephertz.app42.gaming.multiplayer.client {
 		int session;
 		long droppedAt;
 		Room room; // the room joined
-		Queue<Action> queue = new Queue<Action>();
+		int updates; // Update() calls so far
+		Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
 		List<KeyValuePair<Type, object>> listeners = new List<KeyValuePair<Type, object>>();
 
 		WarpClient() {
@@ -76,17 +78,19 @@ namespace com.shephertz.app42.gaming.multiplayer.client {
 
 		// Queues a call for the listeners registered as T.
 		internal void Tell<T>(Action<T> call) {
-			queue.Enqueue(() => {
+			queue.Enqueue(new KeyValuePair<int, Action>(updates, () => {
 				foreach (KeyValuePair<Type, object> l in listeners.ToArray())
 					if (l.Key == typeof(T))
 						call((T)l.Value);
-			});
+			}));
 		}
 
-		// Delivers what was queued before this call; a listener's exception leaves the rest for the next Update.
+		// Delivers what was queued before the previous call, as a network answers no sooner; a listener's exception
+		// leaves the rest for the next Update.
 		public void Update() {
-			for (int n = queue.Count; n > 0; n--)
-				queue.Dequeue()();
+			updates++;
+			while (queue.Count > 0 && queue.Peek().Key < updates - 1)
+				queue.Dequeue().Value();
 		}
 
 		// A dropped connection is forgotten once the recovery allowance has passed.

@@ -66,10 +66,13 @@ namespace UnityEngine {
 			Pass("Update");
 			RunCoroutines();
 			Pass("LateUpdate");
-			gui = new List<GuiControl>();
-			GUI.BeginPass();
-			Pass("OnGUI");
-			GUI.EndPass();
+			// A pass with input (a click, text, a slider) is followed, as in Unity, by a repaint pass: the one recorded.
+			for (bool input = true; input; ) {
+				gui = new List<GuiControl>();
+				input = GUI.BeginPass();
+				Pass("OnGUI");
+				GUI.EndPass();
+			}
 			foreach (KeyValuePair<Object, float> d in doomed.ToArray())
 				if (d.Value <= time + 0.0001f) { doomed.Remove(d); DestroyNow(d.Key); }
 			if (pendingLevel != null) LoadLevelNow(pendingLevel);

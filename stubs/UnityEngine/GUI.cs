@@ -67,7 +67,9 @@ namespace UnityEngine {
 		// Stand-in only: the first HorizontalSlider of the next pass returns this value.
 		public static void QueueSlider(float value) { slider = value; }
 
-		internal static void BeginPass() {
+		// True when the pass has input.
+		internal static bool BeginPass() {
+			bool input = clicks.Count > 0 || text != null || slider != null;
 			passClicks = clicks;
 			clicks = new List<KeyValuePair<string, int>>();
 			passText = text;
@@ -75,6 +77,7 @@ namespace UnityEngine {
 			text = null;
 			slider = null;
 			seen.Clear();
+			return input;
 		}
 		internal static void EndPass() {
 			passClicks.Clear();
