@@ -59,6 +59,8 @@ public class LevelTests
 		Assert.True(player.position.z > 1.5f);
 		Play.Do("axis Mouse X 1", "axis Mouse X 0");
 		Assert.InRange(player.eulerAngles.y, 10f, 40f);
+		Play.Do("axis Mouse Y 1", "axis Mouse Y 0");
+		Assert.Equal(345f, player.Find("Main Camera").localEulerAngles.x, 1);
 		Play.Do("hold Jump", "wait 0.2", "release Jump");
 		Assert.True(player.position.y > 1.5f);
 		Play.Do("wait 2", "hold Fire1", "release Fire1");
