@@ -66,7 +66,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events {
 		}
 		public string getId() { return id; }
 		public string getName() { return name; }
-		public string getRoomOwner() { return owner; }
 		public int getMaxUsers() { return maxUsers; }
 	}
 

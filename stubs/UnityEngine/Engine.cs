@@ -51,10 +51,6 @@ namespace UnityEngine {
 			live = was;
 		}
 
-		public static void Run(float seconds) {
-			for (int n = (int)Math.Ceiling(seconds / Time.deltaTime - 0.001); n > 0 && !quit; n--) Frame();
-		}
-
 		public static void Frame() {
 			if (quit) return;
 			live = true;
@@ -328,10 +324,6 @@ namespace UnityEngine {
 			return r;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner) {
-			foreach (Coroutine r in routines) if (r.owner == owner) r.done = true;
-		}
-
 		// Runs the routine to its next yield; a yielded IEnumerator runs nested at once.
 		static void Step(Coroutine r) {
 			r.frame = frame;
@@ -394,7 +386,5 @@ namespace UnityEngine {
 		public static float deltaTime { get { return 0.02f; } }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float smoothDeltaTime { get { return 0.02f; } }
-		public static float timeScale = 1;
-		public static int frameCount { get { return Engine.frame; } }
 	}
 }

@@ -16,42 +16,33 @@ namespace UnityEngine {
 	public class GUIContent {
 		public string text = "";
 		public Texture image;
-		public string tooltip = "";
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 	}
 
-	public class GUIStyleState {
-		public Color textColor;
-		public Texture2D background;
-	}
-
 	public class GUIStyle {
 		public string name = "";
 		public int fontSize;
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
 		// A style named by a string is looked up in the current skin.
 		public static implicit operator GUIStyle(string name) { return GUI.skin.GetStyle(name); }
 	}
 
 	public class GUISkin : Object {
-		public GUIStyle label = new GUIStyle { name = "label" }, button = new GUIStyle { name = "button" }, box = new GUIStyle { name = "box" };
-		public GUIStyle textField = new GUIStyle { name = "textfield" }, textArea = new GUIStyle { name = "textarea" }, toggle = new GUIStyle { name = "toggle" };
+		public GUIStyle label = new GUIStyle { name = "label" };
 		public GUIStyle[] customStyles = new GUIStyle[0];
 		// By name, ignoring case; an unknown name gives a plain style.
 		public GUIStyle GetStyle(string styleName) {
 			foreach (GUIStyle s in customStyles) if (string.Equals(s.name, styleName, System.StringComparison.OrdinalIgnoreCase)) return s;
-			foreach (GUIStyle s in new[] { label, button, box, textField, textArea, toggle })
-				if (string.Equals(s.name, styleName, System.StringComparison.OrdinalIgnoreCase)) return s;
+			if (string.Equals(label.name, styleName, System.StringComparison.OrdinalIgnoreCase)) return label;
 			return new GUIStyle { name = styleName };
 		}
 	}
 
 	public static class GUI {
 		public static int depth;
-		public static Color color = Color.white, contentColor = Color.white, backgroundColor = Color.white;
+		public static Color contentColor = Color.white;
 		static GUISkin current, plain = new GUISkin();
 		public static GUISkin skin { get { return current ?? plain; } set { current = value; } }
 
@@ -91,7 +82,7 @@ namespace UnityEngine {
 			slider = null;
 			depth = 0;
 			current = null;
-			color = contentColor = backgroundColor = Color.white;
+			contentColor = Color.white;
 			Screen.showCursor = true;
 		}
 

@@ -36,7 +36,6 @@ namespace UnityEngine {
 		}
 		public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
-		public static int touchCount { get { return frameTouches.Length; } }
 
 		// Stand-in only: the key is down (and held) during the next frame.
 		public static void PressKey(KeyCode key) { queued.Add(key); }

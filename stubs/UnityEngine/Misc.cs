@@ -9,13 +9,10 @@ namespace UnityEngine {
 		static readonly bool on = Environment.GetEnvironmentVariable("UNITY_LOG") != null;
 		static void Write(string kind, object message) { if (on) Console.Error.WriteLine(kind + message); }
 		public static void Log(object message) { Write("", message); }
-		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -34,8 +31,6 @@ namespace UnityEngine {
 		public bool isPlaying { get { return playing && enabled; } }
 		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void PlayOneShot(AudioClip clip) { playing = true; }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { playing = true; }
 		internal override void Awoken() { if (playOnAwake && clip != null && enabled) playing = true; }
 	}
 
@@ -50,10 +45,6 @@ namespace UnityEngine {
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { return Get<float>(name); }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return Get<int>(name); }
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
@@ -73,9 +64,7 @@ namespace UnityEngine {
 	// Laid out from its transform: position x,y is the centre in 0..1 of the screen, localScale x,y the size as a
 	// fraction of it, plus pixelInset in pixels; screen points count from the bottom left.
 	public class GUITexture : Behaviour {
-		public Texture texture;
 		public Rect pixelInset;
-		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public bool HitTest(Vector3 screenPosition) {
 			Vector3 p = transform.position, s = transform.localScale;
 			float w = Screen.width, h = Screen.height;
@@ -90,13 +79,8 @@ namespace UnityEngine {
 		public string text = "";
 	}
 
-	public class Material : Object {
-		public Color color = Color.white;
-	}
-
 	public class Renderer : Component {
 		public bool enabled = true;
-		public Material material;
 	}
 
 	public class MeshRenderer : Renderer { }

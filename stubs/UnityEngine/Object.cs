@@ -44,10 +44,6 @@ namespace UnityEngine {
 			for (int i = 0; i < found.Count; i++) a.SetValue(found[i], i);
 			return (Object[])a;
 		}
-		public static Object FindObjectOfType(Type type) {
-			Object[] a = FindObjectsOfType(type);
-			return a.Length > 0 ? a[0] : null;
-		}
 	}
 
 	public class Component : Object {
@@ -61,7 +57,6 @@ namespace UnityEngine {
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Collider collider { get { return go.collider; } }
 		public Renderer renderer { get { return go.renderer; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
@@ -85,12 +80,6 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-		IEnumerator InvokeLater(string methodName, float time) {
-			yield return new WaitForSeconds(time);
-			Engine.Call(this, methodName, new object[0]);
-		}
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -111,7 +100,6 @@ namespace UnityEngine {
 		}
 
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return active; } }
 		// Prefabs (outside the scene) are never active in it.
 		public bool activeInHierarchy {
 			get { return !destroyed && active && (transform.parent == null ? !prefab : transform.parent.go.activeInHierarchy); }
@@ -159,7 +147,6 @@ namespace UnityEngine {
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -174,10 +161,6 @@ namespace UnityEngine {
 			List<GameObject> found = new List<GameObject>();
 			foreach (GameObject g in Engine.objects) if (g.tag == tag && g.activeInHierarchy) found.Add(g);
 			return found.ToArray();
-		}
-		public static GameObject FindWithTag(string tag) {
-			GameObject[] a = FindGameObjectsWithTag(tag);
-			return a.Length > 0 ? a[0] : null;
 		}
 	}
 
@@ -198,7 +181,6 @@ namespace UnityEngine {
 			if (p != null) p.children.Add(this);
 			if (worldPositionStays) { position = pos; rotation = rot; }
 		}
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 		// A direct child by name, or a path of names separated by '/'.
@@ -236,7 +218,6 @@ namespace UnityEngine {
 			return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
@@ -248,7 +229,5 @@ namespace UnityEngine {
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 point) { rotation = Quaternion.LookRotation(point - position); }
 	}
 }

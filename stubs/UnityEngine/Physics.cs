@@ -59,7 +59,6 @@ namespace UnityEngine {
 		public bool useGravity = true;
 		public bool isKinematic;
 		public bool freezeRotation;
-		public float mass = 1;
 	}
 
 	public struct ContactPoint {
