@@ -1,6 +1,7 @@
 // The start: does Unity's part for the game (loads the menu scene, runs the frames, takes the player's
 // input from console commands) and prints each screen as text, one line per control of the last GUI pass.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -30,8 +31,27 @@ public static class GameHost
 		return float.Parse(text, CultureInfo.InvariantCulture);
 	}
 
-	// Carries out one command and returns what it printed, ending with the screen.
+	// What the commands that take values expect, printed when a line does not give them.
+	static Dictionary<string, string> usage = new Dictionary<string, string> {
+		{ "slide", "slide VALUE" },
+		{ "key", "key NAME (a KeyCode name: Escape, Return...)" },
+		{ "wait", "wait SECONDS" },
+		{ "touch", "touch ID PHASE X Y [DX DY] (PHASE: Began, Moved, Stationary, Ended, Canceled)" },
+		{ "axis", "axis NAME VALUE" },
+	};
+
+	// Carries out one command and returns what it printed, ending with the screen; a value that is missing or
+	// not of its kind is told before anything runs.
 	public static string Do(string line) {
+		string command = line.Trim().Split(' ')[0];
+		try {
+			return Run(line);
+		} catch (Exception e) when (usage.ContainsKey(command) && (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)) {
+			return "usage: " + usage[command] + "\n";
+		}
+	}
+
+	static string Run(string line) {
 		StringWriter output = new StringWriter();
 		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : string.Empty;

@@ -10,14 +10,14 @@ public class BotTests
 		return ((NPCChickenController[])Object.FindObjectsOfType(typeof(NPCChickenController))).Where(b => b.CurrentStateID != FSMStateID.Dead).ToArray();
 	}
 
-	// A seeded new game with the first bot put at a place and heading, the other far off.
+	// A seeded new game with the first bot put at a place and heading (its pitch as its patrol leaves it), the other far off.
 	static NPCChickenController Bot(Vector3 at, float heading) {
 		Random.InitState(1);
 		Play.NewGame();
 		NPCChickenController[] bots = Bots();
 		bots[1].transform.position = new Vector3(-45, 0.2f, 45);
 		bots[0].transform.position = at;
-		bots[0].transform.rotation = Quaternion.Euler(0, heading, 0);
+		bots[0].transform.rotation = Quaternion.Euler(bots[0].transform.eulerAngles.x, heading, 0);
 		return bots[0];
 	}
 
@@ -54,6 +54,17 @@ public class BotTests
 		Assert.DoesNotContain(Guid(fresh), new[] { Guid(bots[0]), Guid(bots[1]) });
 		Play.Do("wait 5");
 		Assert.Equal(2, Bots().Length);
+	}
+
+	[Fact]
+	public void AtMonsterEveryBotLeavesTheSpawnPointItSharesWithOthers() {
+		Random.InitState(1);
+		Play.NewGame(3);
+		Play.Player.health = 1000;
+		Play.Do("wait 9");
+		Vector3[] spawns = GameObject.FindGameObjectsWithTag("BotSpawnPoint").Select(s => s.transform.position).ToArray();
+		Assert.Equal(7, Bots().Length);
+		Assert.All(Bots(), b => Assert.All(spawns, s => Assert.True(new Vector2(b.transform.position.x - s.x, b.transform.position.z - s.z).magnitude > 1)));
 	}
 
 	[Fact]
@@ -128,9 +139,9 @@ public class BotTests
 	public void ABotsGrenadeHurtsThePlayerStepsTheHudDownAndAtZeroTheLevelIsLost() {
 		Bot(new Vector3(0, 0.2f, 3.5f), 0);
 		string hud = Play.Do("wait 1.5");
-		// 5 for the hit and the full 20 of a blast at his side
-		Assert.Equal(75, Play.Player.health);
-		Assert.Contains("Texture: healthStatus6\n", hud);
+		// 5 for the hit and the full 20 of a blast at his side, once for each of his two colliders
+		Assert.Equal(55, Play.Player.health);
+		Assert.Contains("Texture: healthStatus5\n", hud);
 		string lost = Play.Do("wait 6");
 		Assert.Contains("Texture: lostStateSplash", lost);
 		Assert.Contains("Button: Restart Level", lost);
@@ -211,6 +222,7 @@ public class BotTests
 	[Fact]
 	public void DeadBotsComeBackOneEveryThreeSecondsUpToTheRulesNumber() {
 		Play.NewGame(3);
+		Play.Player.health = 1000;
 		GameData.getInstance().activeBotsHT.Clear();
 		Play.Do("wait 1.9");
 		Assert.Empty(GameData.getInstance().activeBotsHT);

@@ -49,6 +49,8 @@ public class LevelTests
 		Assert.Equal(5, Count(Play.Do(Touches.Fire), "ammoIcon"));
 		Assert.Equal(5, Count(Play.Do(Touches.Fire), "ammoIcon"));
 		Assert.Equal(4, Count(Play.Do("wait 1", Touches.Fire), "ammoIcon"));
+		Play.Do("wait 1");
+		Assert.Equal(100, Play.Player.health);
 	}
 
 	[Fact]
@@ -63,8 +65,9 @@ public class LevelTests
 		Assert.Equal(345f, player.Find("Main Camera").localEulerAngles.x, 1);
 		Play.Do("hold Jump", "wait 0.2", "release Jump");
 		Assert.True(player.position.y > 1.5f);
-		Play.Do("wait 2", "hold Fire1", "release Fire1");
-		Assert.Equal(5, Play.Player.ammo);
+		Play.Do("wait 2", "hold Fire1", "wait 1.5", "release Fire1", "wait 1");
+		Assert.Equal(4, Play.Player.ammo);
+		Assert.Equal(100, Play.Player.health);
 	}
 
 	static int Clones(string name) {

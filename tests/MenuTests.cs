@@ -24,6 +24,16 @@ public class MenuTests
 		Assert.Contains("Button: Continue Game", Play.Do("wait 0.1"));
 	}
 
+	[Fact]
+	public void ACommandWithAValueMissingOrMistypedSaysWhatItExpectsAndTheRunGoesOn() {
+		Play.Start();
+		string[] typos = { "wait x", "key Foo", "slide", "axis Vertical", "touch 1 Began" };
+		foreach (string typo in typos) {
+			Assert.StartsWith("usage: " + typo.Split(' ')[0] + " ", GameHost.Do(typo));
+		}
+		Assert.Contains("Button: New Game\n", Play.Do("click Play"));
+	}
+
 	[Theory]
 	[InlineData("Al", "Alx")]
 	[InlineData("", "xxx")]

@@ -203,6 +203,18 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void ASecondMatchStartedByTheOwnersGoWaitsAndSendsTheReadyAsTheFirstDoes() {
+		Arena();
+		for (int match = 1; match <= 2; match++) {
+			Play.Do("peer Bob create Arena" + match, "peer Bob set status_Bob PLAYING", "click Find a Room", "wait 5", "click Arena" + match + " [JOIN]", "wait 1", "click emptyCheckbox");
+			string screen = Play.Do("peer Bob chat GO_MSG_" + match) + Play.Do("wait 0.1");
+			Assert.Contains("[Bob] chat from " + Me + ": READY2PLAY_" + Me + "\n", screen);
+			Assert.EndsWith("---- HHLevel1MP\n#1 Label: Waiting for other players... \n", screen);
+			Play.Do("peer Bob chat TIMEOWNERRESP_119", "wait 4", "click Back to Arena", "peer Bob leave");
+		}
+	}
+
+	[Fact]
 	public void TheGameSendsItsPositionAndShowsBobMovingFiringJumpingReloadingDyingAndLeaving() {
 		Match();
 		Watcher eve = new Watcher();

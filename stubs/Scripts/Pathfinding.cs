@@ -24,10 +24,10 @@ namespace Pathfinding {
 
 		/// <summary>
 		/// Cell (0, 0) is centred on start, and the grid spans the box around start and end grown by
-		/// 30 units. A cell is blocked where a collider with no Rigidbody, not a trigger and not of
-		/// this object, stands at the start's height, grown by the seeker's own half width so its body
-		/// keeps clear of the box. vectorPath holds the cell centres from start,
-		/// then the exact end; error when no path leads there.
+		/// 30 units. A cell is blocked where a fixed collider (no Rigidbody, no CharacterController:
+		/// bodies that move are not walls), not a trigger and not of this object, stands at the start's
+		/// height, grown by the seeker's own half width so its body keeps clear of the box. vectorPath
+		/// holds the cell centres from start, then the exact end; error when no path leads there.
 		/// </summary>
 		public void StartPath(Vector3 start, Vector3 end, OnPathDelegate callback) {
 			Path p = new Path();
@@ -39,7 +39,7 @@ namespace Pathfinding {
 			bool[] blocked = new bool[w * h];
 			Vector3 grow = new Vector3(collider.size.x, 0, collider.size.z) / 2;
 			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)) as Collider[]) {
-				if (!c.enabled || c.isTrigger || c.GetComponent<Rigidbody>() != null || IsOwn(c.transform))
+				if (!c.enabled || c.isTrigger || c is CharacterController || c.GetComponent<Rigidbody>() != null || IsOwn(c.transform))
 					continue;
 				Vector3 min = c.transform.position + c.center - c.size / 2 - grow, max = min + c.size + grow * 2;
 				// A box wholly below the start's height, like the ground, or wholly above it blocks nothing.

@@ -62,10 +62,11 @@ namespace UnityEngine {
 			Pass("Update");
 			RunCoroutines();
 			Pass("LateUpdate");
-			// A pass with input (a click, text, a slider) is followed, as in Unity, by a repaint pass: the one recorded.
-			for (bool input = true; input; ) {
+			// As in Unity, OnGUI runs at least twice a frame: a layout pass, which takes the input (a click, text, a
+			// slider), then a repaint pass, the one recorded.
+			for (int pass = 0; pass < 2; pass++) {
 				gui = new List<GuiControl>();
-				input = GUI.BeginPass();
+				GUI.BeginPass();
 				Pass("OnGUI");
 				GUI.EndPass();
 			}

@@ -58,9 +58,7 @@ namespace UnityEngine {
 		// Stand-in only: the first HorizontalSlider of the next pass returns this value.
 		public static void QueueSlider(float value) { slider = value; }
 
-		// True when the pass has input.
-		internal static bool BeginPass() {
-			bool input = clicks.Count > 0 || text != null || slider != null;
+		internal static void BeginPass() {
 			passClicks = clicks;
 			clicks = new List<KeyValuePair<string, int>>();
 			passText = text;
@@ -68,7 +66,6 @@ namespace UnityEngine {
 			text = null;
 			slider = null;
 			seen.Clear();
-			return input;
 		}
 		internal static void EndPass() {
 			passClicks.Clear();

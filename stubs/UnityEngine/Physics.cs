@@ -207,7 +207,7 @@ namespace UnityEngine {
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) {
 			return Raycast(origin, direction, out hit, distance, -1);
 		}
-		// The nearest box in reach on the mask's layers; boxes holding the origin are left out.
+		// The nearest box in reach on the mask's layers; boxes holding the origin (within a skin of them too) are left out.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) {
 			hit = new RaycastHit { distance = distance };
 			Vector3 d = direction.normalized;
@@ -215,12 +215,18 @@ namespace UnityEngine {
 			foreach (Collider c in Solid()) {
 				float t;
 				int a;
-				if (((1 << c.gameObject.layer) & layerMask) == 0 || !Enter(origin, d, c.Min, c.Max, out t, out a) || t <= 0 || t > hit.distance) continue;
+				if (((1 << c.gameObject.layer) & layerMask) == 0 || !Enter(origin, d, c.Min, c.Max, out t, out a) || Holds(c, origin) || t > hit.distance) continue;
 				Vector3 n = Vector3.zero;
 				n[a] = d[a] > 0 ? -1 : 1;
 				hit = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
 			}
 			return hit.collider != null;
+		}
+
+		static bool Holds(Collider c, Vector3 p) {
+			for (int i = 0; i < 3; i++)
+				if (p[i] < c.Min[i] - Skin || p[i] > c.Max[i] + Skin) return false;
+			return true;
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, -1); }
