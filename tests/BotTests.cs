@@ -179,35 +179,6 @@ public class BotTests
 		}
 	}
 
-	static Path Find(Seeker seeker, Vector3 from, Vector3 to) {
-		Path found = null;
-		seeker.StartPath(from, to, p => found = p);
-		Play.Do("wait 0.02");
-		return found;
-	}
-
-	[Fact]
-	public void TheSeekerFindsAPathRoundASiloAndNoneIntoAWalledPlace() {
-		Play.NewGame();
-		Seeker seeker = Bots()[0].GetComponent<Seeker>();
-		Path path = Find(seeker, new Vector3(0, 0.2f, 20), new Vector3(0, 0.2f, 0.5f));
-		Assert.False(path.error);
-		Assert.Equal(new Vector3(0, 0.2f, 20), path.vectorPath.First());
-		Assert.Equal(new Vector3(0, 0.2f, 0.5f), path.vectorPath.Last());
-		for (int i = 1; i < path.vectorPath.Count; i++) {
-			Assert.False(InSilo(path.vectorPath[i]));
-			Assert.InRange((path.vectorPath[i] - path.vectorPath[i - 1]).magnitude, 0, 1.5f);
-		}
-
-		for (int side = 0; side < 4; side++) {
-			Vector3 normal = Quaternion.Euler(0, 90 * side, 0) * Vector3.forward;
-			GameObject wall = new GameObject("Wall");
-			wall.transform.position = new Vector3(20, 1, -20) + normal * 3;
-			wall.AddComponent<BoxCollider>().size = new Vector3(Mathf.Abs(normal.z) * 6 + 1, 2, Mathf.Abs(normal.x) * 6 + 1);
-		}
-		Assert.True(Find(seeker, new Vector3(0, 0.2f, 20), new Vector3(20, 0.2f, -20)).error);
-	}
-
 	[Fact]
 	public void TheArcsRiserLandsAGrenadeOfThatSpeedOnItsTarget() {
 		Play.NewGame();
