@@ -101,7 +101,7 @@ public class BotTests
 	public void ABotChasesAtTheRulesSpeedDodgingASiloThenAttacksEveryTwoSecondsAndLosesHim() {
 		NPCChickenController bot = Bot(new Vector3(0.3f, 0.2f, 13), 180);
 		Play.Player.health = 1000;
-		Animator animator = bot.GetComponentInChildren<Animator>();
+		Animator animator = bot.gameObject.GetComponentInChildren<Animator>();
 		Vector3 last = bot.transform.position;
 		float speed = 0, backed = 0;
 		List<int> throws = new List<int>();

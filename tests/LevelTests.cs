@@ -36,7 +36,7 @@ public class LevelTests
 		Assert.True(player.position.z > 2f);
 
 		Play.Do("touch 2 Began 900 400", "touch 2 Moved 950 400 50 0", "touch 2 Ended 950 400");
-		Assert.InRange(player.eulerAngles.y, 10f, 180f);
+		Assert.InRange(player.rotation.eulerAngles.y, 10f, 180f);
 
 		Play.Do(Touches.Jump, "wait 0.2");
 		float first = player.position.y;
@@ -60,9 +60,9 @@ public class LevelTests
 		Play.Do("axis Vertical 1", "wait 0.5", "axis Vertical 0");
 		Assert.True(player.position.z > 1.5f);
 		Play.Do("axis Mouse X 1", "axis Mouse X 0");
-		Assert.InRange(player.eulerAngles.y, 10f, 40f);
+		Assert.InRange(player.rotation.eulerAngles.y, 10f, 40f);
 		Play.Do("axis Mouse Y 1", "axis Mouse Y 0");
-		Assert.Equal(345f, player.Find("Main Camera").localEulerAngles.x, 1);
+		Assert.Equal(345f, GameObject.Find("Main Camera").transform.localEulerAngles.x, 1);
 		Play.Do("hold Jump", "wait 0.2", "release Jump");
 		Assert.True(player.position.y > 1.5f);
 		Play.Do("wait 2", "hold Fire1", "wait 1.5", "release Fire1", "wait 1");

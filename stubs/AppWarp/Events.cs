@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace com.shephertz.app42.gaming.multiplayer.client.events {
 	public class ResultEvent {
 		byte result;
-		public ResultEvent(byte result) { this.result = result; }
+		public ResultEvent(byte result = 0) { this.result = result; }
 		public byte getResult() { return result; }
 	}
 
@@ -17,7 +17,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events {
 	}
 
 	public class LiveUserInfoEvent : ResultEvent {
-		public LiveUserInfoEvent(byte result) : base(result) {}
 	}
 
 	public class RoomEvent : ResultEvent {
@@ -44,24 +43,19 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events {
 	}
 
 	public class AllRoomsEvent : ResultEvent {
-		string[] ids;
-		public AllRoomsEvent(byte result, string[] ids) : base(result) { this.ids = ids; }
-		public string[] getRoomIds() { return ids; }
+		public string[] getRoomIds() { return null; }
 	}
 
 	public class AllUsersEvent : ResultEvent {
-		string[] names;
-		public AllUsersEvent(byte result, string[] names) : base(result) { this.names = names; }
-		public string[] getUserNames() { return names; }
+		public string[] getUserNames() { return null; }
 	}
 
 	public class RoomData {
-		string id, name, owner;
+		string id, name;
 		int maxUsers;
-		public RoomData(string id, string name, string owner, int maxUsers) {
+		public RoomData(string id, string name, int maxUsers) {
 			this.id = id;
 			this.name = name;
-			this.owner = owner;
 			this.maxUsers = maxUsers;
 		}
 		public string getId() { return id; }
@@ -89,8 +83,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events {
 	}
 
 	public class MoveEvent {
-		string sender;
-		public MoveEvent(string sender) { this.sender = sender; }
-		public string getSender() { return sender; }
+		public string getSender() { return null; }
 	}
 }

@@ -16,7 +16,7 @@ namespace Pathfinding {
 
 	/// <summary>
 	/// StartPath finds the path at once and pushes it on a LockFreeStack; the next Update pops the
-	/// finished paths and hands each to its callback and to pathCallback.
+	/// finished paths and hands each to its callback.
 	/// </summary>
 	public class Seeker : MonoBehaviour {
 		public OnPathDelegate pathCallback;
@@ -114,8 +114,6 @@ namespace Pathfinding {
 			foreach (Path p in paths) {
 				if (p.callback != null)
 					p.callback(p);
-				if (pathCallback != null)
-					pathCallback(p);
 			}
 		}
 	}

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public class GuiControl {
 			public string kind;
 			public string text;
-			public Rect rect;
 			public bool on;
 		}
 
@@ -383,7 +382,6 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float time { get { return Engine.time; } }
 		public static float deltaTime { get { return 0.02f; } }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float smoothDeltaTime { get { return 0.02f; } }

@@ -15,11 +15,7 @@ namespace UnityEngine {
 
 	public class GUIContent {
 		public string text = "";
-		public Texture image;
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 	}
 
 	public class GUIStyle {
@@ -83,82 +79,59 @@ namespace UnityEngine {
 			Screen.showCursor = true;
 		}
 
-		static void Record(string kind, Rect rect, string shown, bool on) {
-			Engine.gui.Add(new Engine.GuiControl { kind = kind, rect = rect, text = shown, on = on });
+		static void Record(string kind, string shown, bool on) {
+			Engine.gui.Add(new Engine.GuiControl { kind = kind, text = shown, on = on });
 		}
 		static string Shown(Texture t) { return t ? t.name : ""; }
-		static string Shown(GUIContent c) { return !string.IsNullOrEmpty(c.text) || c.image == null ? c.text : c.image.name; }
 		static bool Clicked(string shown) {
 			int n;
 			seen.TryGetValue(shown, out n);
 			seen[shown] = n + 1;
 			return passClicks.Contains(new KeyValuePair<string, int>(shown, n));
 		}
-		static bool Press(Rect r, string shown) {
+		static bool Press(string shown) {
 			bool on = Clicked(shown);
-			Record("Button", r, shown, on);
+			Record("Button", shown, on);
 			return on;
 		}
-		static bool Flip(Rect r, bool value, string shown) {
+		static bool Flip(bool value, string shown) {
 			if (Clicked(shown)) value = !value;
-			Record("Toggle", r, shown, value);
+			Record("Toggle", shown, value);
 			return value;
 		}
 
-		public static void Label(Rect position, string text) { Record("Label", position, text, false); }
-		public static void Label(Rect position, string text, GUIStyle style) { Record("Label", position, text, false); }
-		public static void Label(Rect position, GUIContent content) { Record("Label", position, Shown(content), false); }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { Record("Label", position, Shown(content), false); }
-		public static void Label(Rect position, Texture image) { Record("Label", position, Shown(image), false); }
-		public static void Label(Rect position, Texture image, GUIStyle style) { Record("Label", position, Shown(image), false); }
+		public static void Label(Rect position, string text) { Record("Label", text, false); }
+		public static void Label(Rect position, string text, GUIStyle style) { Record("Label", text, false); }
 
-		public static void Box(Rect position, string text) { Record("Box", position, text, false); }
-		public static void Box(Rect position, string text, GUIStyle style) { Record("Box", position, text, false); }
-		public static void Box(Rect position, GUIContent content) { Record("Box", position, Shown(content), false); }
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { Record("Box", position, Shown(content), false); }
-		public static void Box(Rect position, Texture image) { Record("Box", position, Shown(image), false); }
-		public static void Box(Rect position, Texture image, GUIStyle style) { Record("Box", position, Shown(image), false); }
+		public static void Box(Rect position, Texture image) { Record("Box", Shown(image), false); }
 
-		public static void DrawTexture(Rect position, Texture image) { Record("Texture", position, Shown(image), false); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("Texture", position, Shown(image), false); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { Record("Texture", position, Shown(image), false); }
+		public static void DrawTexture(Rect position, Texture image) { Record("Texture", Shown(image), false); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("Texture", Shown(image), false); }
 
-		public static bool Button(Rect position, string text) { return Press(position, text ?? ""); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return Press(position, text ?? ""); }
-		public static bool Button(Rect position, GUIContent content) { return Press(position, Shown(content)); }
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Press(position, Shown(content)); }
-		public static bool Button(Rect position, Texture image) { return Press(position, Shown(image)); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return Press(position, Shown(image)); }
+		public static bool Button(Rect position, string text) { return Press(text ?? ""); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Press(text ?? ""); }
 
-		public static bool Toggle(Rect position, bool value, string text) { return Flip(position, value, text ?? ""); }
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Flip(position, value, text ?? ""); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return Flip(position, value, Shown(content)); }
-		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { return Flip(position, value, Shown(content)); }
-		public static bool Toggle(Rect position, bool value, Texture image) { return Flip(position, value, Shown(image)); }
-		public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) { return Flip(position, value, Shown(image)); }
+		public static bool Toggle(Rect position, bool value, string text) { return Flip(value, text ?? ""); }
+		public static bool Toggle(Rect position, bool value, GUIContent content) { return Flip(value, content.text); }
+		public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) { return Flip(value, Shown(image)); }
 
-		public static string TextField(Rect position, string text) { return TextField(position, text, -1); }
-		public static string TextField(Rect position, string text, GUIStyle style) { return TextField(position, text, -1); }
-		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return TextField(position, text, maxLength); }
 		// The first field of a pass takes the queued text, cut to maxLength.
 		public static string TextField(Rect position, string text, int maxLength) {
 			if (passText != null) {
 				text = maxLength >= 0 && passText.Length > maxLength ? passText.Substring(0, maxLength) : passText;
 				passText = null;
 			}
-			Record("TextField", position, text, false);
+			Record("TextField", text, false);
 			return text;
 		}
-		public static string TextArea(Rect position, string text) { Record("TextArea", position, text, false); return text; }
-		public static string TextArea(Rect position, string text, GUIStyle style) { return TextArea(position, text); }
-		public static string TextArea(Rect position, string text, int maxLength) { return TextArea(position, text); }
+		public static string TextArea(Rect position, string text) { Record("TextArea", text, false); return text; }
 
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) {
 			if (passSlider.HasValue) {
 				value = Mathf.Clamp(passSlider.Value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
 				passSlider = null;
 			}
-			Record("Slider", position, value.ToString(CultureInfo.InvariantCulture), false);
+			Record("Slider", value.ToString(CultureInfo.InvariantCulture), false);
 			return value;
 		}
 	}

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public static void Log(object message) { Write("", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
@@ -44,7 +43,6 @@ namespace UnityEngine {
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return Get<float>(name); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
@@ -52,13 +50,10 @@ namespace UnityEngine {
 		public bool IsName(string name) { return false; }
 	}
 
-	public class Texture : Object {
-		public int width, height;
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture {
-		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	// Laid out from its transform: position x,y is the centre in 0..1 of the screen, localScale x,y the size as a

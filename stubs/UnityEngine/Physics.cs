@@ -71,18 +71,12 @@ namespace UnityEngine {
 		public Collider collider;
 		public ContactPoint[] contacts;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.GetComponent<Rigidbody>(); } }
 	}
 
 	public struct RaycastHit {
-		public Vector3 point;
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider.transform; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Rigidbody rigidbody { get { return collider.GetComponent<Rigidbody>(); } }
 	}
 
 	public static class Physics {
@@ -193,19 +187,8 @@ namespace UnityEngine {
 			foreach (Collider[] e in enters) SendEnter(e[0], e[1]);
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) {
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, Mathf.Infinity, -1);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) {
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, distance, -1);
-		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) {
 			return Raycast(origin, direction, out hit, Mathf.Infinity, -1);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) {
-			return Raycast(origin, direction, out hit, distance, -1);
 		}
 		// The nearest box in reach on the mask's layers; boxes holding the origin (within a skin of them too) are left out.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) {
@@ -218,7 +201,7 @@ namespace UnityEngine {
 				if (((1 << c.gameObject.layer) & layerMask) == 0 || !Enter(origin, d, c.Min, c.Max, out t, out a) || Holds(c, origin) || t > hit.distance) continue;
 				Vector3 n = Vector3.zero;
 				n[a] = d[a] > 0 ? -1 : 1;
-				hit = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
+				hit = new RaycastHit { normal = n, distance = t, collider = c };
 			}
 			return hit.collider != null;
 		}
