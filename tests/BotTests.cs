@@ -17,7 +17,7 @@ public class BotTests
 		NPCChickenController[] bots = Bots();
 		bots[1].transform.position = new Vector3(-45, 0.2f, 45);
 		bots[0].transform.position = at;
-		bots[0].transform.rotation = Quaternion.Euler(bots[0].transform.eulerAngles.x, heading, 0);
+		bots[0].transform.rotation = Quaternion.Euler(bots[0].transform.rotation.eulerAngles.x, heading, 0);
 		return bots[0];
 	}
 
