@@ -198,7 +198,7 @@ namespace UnityEngine {
 			foreach (Collider c in Solid()) {
 				float t;
 				int a;
-				if (((1 << c.gameObject.layer) & layerMask) == 0 || !Enter(origin, d, c.Min, c.Max, out t, out a) || Holds(c, origin) || t > hit.distance) continue;
+				if (((1 << c.gameObject.layer) & layerMask) == 0 || !Enter(origin, d, c.Min, c.Max, out t, out a) || Within(c, origin, Skin) || t > hit.distance) continue;
 				Vector3 n = Vector3.zero;
 				n[a] = d[a] > 0 ? -1 : 1;
 				hit = new RaycastHit { normal = n, distance = t, collider = c };
@@ -206,10 +206,9 @@ namespace UnityEngine {
 			return hit.collider != null;
 		}
 
-		static bool Holds(Collider c, Vector3 p) {
-			for (int i = 0; i < 3; i++)
-				if (p[i] < c.Min[i] - Skin || p[i] > c.Max[i] + Skin) return false;
-			return true;
+		// Whether the collider's box comes within radius of the point (holds it, with radius 0).
+		static bool Within(Collider c, Vector3 p, float radius) {
+			return (Vector3.Max(c.Min, Vector3.Min(c.Max, p)) - p).sqrMagnitude <= radius * radius;
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, -1); }
@@ -217,7 +216,7 @@ namespace UnityEngine {
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) {
 			List<Collider> l = new List<Collider>();
 			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
-				if (c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0 && (Vector3.Max(c.Min, Vector3.Min(c.Max, position)) - position).sqrMagnitude <= radius * radius)
+				if (c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0 && Within(c, position, radius))
 					l.Add(c);
 			return l.ToArray();
 		}
