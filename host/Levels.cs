@@ -108,9 +108,9 @@ public static class Levels
 		player.layer = 8;
 		player.AddComponent<PlayerCharacter>();
 		Box<CharacterController>(player, new Vector3(1, 2, 1));
-		// The body that FPSInputController keeps its grenades off too; it stops below the camera (1.8), where
-		// both throws start, as TouchController keeps its own off the first collider alone.
-		Box<CapsuleCollider>(player, new Vector3(1, 1.5f, 1)).center = new Vector3(0, -0.25f, 0);
+		// The body that FPSInputController keeps its grenades off too; its top is the player's pivot, 0.8 below
+		// the camera where both throws start, as TouchController keeps its own off the first collider alone.
+		Box<CapsuleCollider>(player, new Vector3(1, 1, 1)).center = new Vector3(0, -0.5f, 0);
 		Rigidbody body = player.AddComponent<Rigidbody>();
 		body.useGravity = false;
 		body.isKinematic = true;

@@ -46,7 +46,11 @@ public class LevelTests
 		Play.Do("wait 3");
 		Assert.Equal(1f, player.position.y, 1);
 
-		Assert.Equal(5, Count(Play.Do(Touches.Fire), "ammoIcon"));
+		// Tilted down about 17 degrees, as at a near bot, the grenade flies on past the thrower's own body.
+		Play.Do("touch 2 Began 900 400", "touch 2 Moved 900 400 0 -19", "touch 2 Ended 900 400");
+		Assert.InRange(GameObject.Find("Main Camera").transform.localEulerAngles.x, 10f, 30f);
+		Assert.Equal(5, Count(Play.Do(Touches.Fire, "wait 0.06"), "ammoIcon"));
+		Assert.Equal(1, Clones("Grenade"));
 		Assert.Equal(5, Count(Play.Do(Touches.Fire), "ammoIcon"));
 		Assert.Equal(4, Count(Play.Do("wait 1", Touches.Fire), "ammoIcon"));
 		Play.Do("wait 1");
