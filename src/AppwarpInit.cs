@@ -535,10 +535,12 @@ public class AppwarpInit : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 		
-		MPPlayStateScene.currentRoomProperties["score_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME)] = score;
+		string thisKey = "score_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME);
+		MPPlayStateScene.currentRoomProperties[thisKey] = score;
+		// Only this player's own key is sent, so other players' newer values stay.
 		WarpClient.GetInstance().UpdateRoomProperties(
 			PlayerPrefs.GetString("RoomId"),
-			MPPlayStateScene.currentRoomProperties, 
+			new Dictionary<string, object> { { thisKey, score } }, 
 			null);
 	}
 	
@@ -557,10 +559,12 @@ public class AppwarpInit : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 		
-		MPPlayStateScene.currentRoomProperties["health_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME)] = health;
+		string thisKey = "health_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME);
+		MPPlayStateScene.currentRoomProperties[thisKey] = health;
+		// Only this player's own key is sent, so other players' newer values stay.
 		WarpClient.GetInstance().UpdateRoomProperties(
 			PlayerPrefs.GetString("RoomId"),
-			MPPlayStateScene.currentRoomProperties, 
+			new Dictionary<string, object> { { thisKey, health } }, 
 			null);
 	}
 	
@@ -579,10 +583,12 @@ public class AppwarpInit : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 			
-		MPPlayStateScene.currentRoomProperties["lobbystatus_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME)] = status;
+		string thisKey = "lobbystatus_"+PlayerPrefs.GetString(RenmeNo.GameStateMachine.SetupState.PLAYERNAME_PREFS_VARNAME);
+		MPPlayStateScene.currentRoomProperties[thisKey] = status;
+		// Only this player's own key is sent, so other players' newer values stay.
 		WarpClient.GetInstance().UpdateRoomProperties(
 			PlayerPrefs.GetString("RoomId"),
-			MPPlayStateScene.currentRoomProperties, 
+			new Dictionary<string, object> { { thisKey, status } }, 
 			null);
 	}
 	
@@ -606,9 +612,14 @@ public class AppwarpInit : MonoBehaviour
 		if(MPPlayStateScene.currentRoomProperties.ContainsKey(thisKey) && "OUTROOM".Equals(status.ToString()))
 			MPPlayStateScene.currentRoomProperties.Remove(thisKey);
 		
+		// Only this player's own key is sent, so other players' newer values stay; OUTROOM sends
+		// none.
+		Dictionary<string, object> ownProperties = new Dictionary<string, object>();
+		if(MPPlayStateScene.currentRoomProperties.ContainsKey(thisKey))
+			ownProperties[thisKey] = status;
 		WarpClient.GetInstance().UpdateRoomProperties(
 			PlayerPrefs.GetString("RoomId"),
-			MPPlayStateScene.currentRoomProperties, 
+			ownProperties, 
 			null);
 	}
 	

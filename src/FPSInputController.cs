@@ -164,11 +164,11 @@ public bool isRemotePlayer=false;
         
         // Turns the local input into world space with the player's facing.
         motor.inputMoveDirection = transform.rotation * directionVector;
-        // Fire2 also jumps. Jump is held, not pressed, so the sound and the network message repeat
-        // every frame while the button is down.
+        // Fire2 also jumps. The motor reads the held button; the sound and the network message go
+        // once, on the frame the button is pressed.
         motor.inputJump = Input.GetButton("Jump") || Input.GetButton("Fire2");        
         // Play Jump Sound
-        if (Input.GetButton("Jump") || Input.GetButton("Fire2")) {              
+        if (Input.GetButtonDown("Jump") || Input.GetButtonDown("Fire2")) {              
             if (GameData.enableSound) {
                 playJumpSound();    
             }

@@ -93,10 +93,11 @@ public class GameData : MonoBehaviour {
     public static int PLAYERHIT_FULLDAMAGE_DELTA = 20;
        
 #region Menu
-    public static Color normalTextFontColor = new Color(225, 160, 65);
-    public static Color hoverTextFontColor = new Color(210, 160, 65);
-    public static Color activeTextFontColor = new Color(235, 210, 130);	
-    public static Color focusedTextFontColor = new Color(255, 210, 130);		
+    // Color channels run from 0 to 1, so the 0-255 values are scaled.
+    public static Color normalTextFontColor = new Color(225/255f, 160/255f, 65/255f);
+    public static Color hoverTextFontColor = new Color(210/255f, 160/255f, 65/255f);
+    public static Color activeTextFontColor = new Color(235/255f, 210/255f, 130/255f);	
+    public static Color focusedTextFontColor = new Color(255/255f, 210/255f, 130/255f);		
 #endregion    
     public static bool enableSound = true;
     public static bool enableMusic = true;
@@ -112,8 +113,8 @@ public class GameData : MonoBehaviour {
     public static float MP_RESPAWN_TIME = 10f;
     
     /// <summary>
-    /// The first instance survives scene loads and later copies destroy themselves. A destroyed
-    /// copy still runs the rest of Awake.
+    /// The first instance survives scene loads and later copies destroy themselves and return at
+    /// once.
     /// </summary>
     public void Awake () {	
         if (instanceRef == null) 
@@ -122,6 +123,7 @@ public class GameData : MonoBehaviour {
             DontDestroyOnLoad(gameObject); 
         } else { 
             DestroyImmediate(gameObject); 
+            return;
         }        
         
         // The sources are attached here, so other scripts may play them from their own Start

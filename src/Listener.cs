@@ -561,6 +561,9 @@ public class Listener : MonoBehaviour, ConnectionRequestListener, ChatRequestLis
 	public void onRoomCreated(RoomData eventObj)
 	{
 		Log("onRoomCreated");
+		// The lobby hears of every player's new room; only this player's own are kept.
+		if (!PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME).Equals(eventObj.getRoomOwner()))
+			return;
 		String[] roomsCreated = PlayerPrefsX.GetStringArray("RoomsCreatedArray");
 		// Array.Resize creates a new array when given null, so the first created room gives a
 		// one-element array.
@@ -627,9 +630,11 @@ public class Listener : MonoBehaviour, ConnectionRequestListener, ChatRequestLis
 		
 		//Detected a player calling out to our current roomId. Player wants to challenge us.
 		Log(sender + " sent a private chat Message !! - onPrivateChatReceived");
+		// Only an invitation, PLAY_WITH_ME_ and the room id, is taken; its 13-character prefix is
+		// dropped.
+		if (!message.StartsWith("PLAY_WITH_ME_"))
+			return;
 		MPSetupState.callingFriend = sender;
-		// The first 13 characters are dropped and the rest is taken as the room id. A message
-		// shorter than 13 characters throws.
 		MPSetupState.callingRoomId = message.Substring(13, message.Length-13);
 	}
 

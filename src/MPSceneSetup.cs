@@ -101,11 +101,11 @@ public class MPSceneSetup : MonoBehaviour {
 		void instantiateRandomBot () {
 
 				// Redraws until the index differs from the previous one, so two bots in a row
-				// never share a spawn point.
+				// never share a spawn point; a single point is drawn once.
 				int prevSpawnWPIndex = spawnWPIndex;
 				do {
 				spawnWPIndex = Random.Range (0, spawnPoints.Length);
-				} while (spawnWPIndex == prevSpawnWPIndex);
+				} while (spawnWPIndex == prevSpawnWPIndex && spawnPoints.Length > 1);
 
 				GameObject aBotObj = (GameObject)(Instantiate(botGameObject, 
 				                                                     spawnPoints[spawnWPIndex].position, 

@@ -68,7 +68,7 @@ public class NPCChickenController : AdvancedFSM
 	protected override void Initialize()
 	{
 		GameObject objPlayer = GameObject.Find("Player");
-		playerTransform = objPlayer.transform;
+		playerTransform = objPlayer ? objPlayer.transform : null;
 		if (!playerTransform)
 			print("Player doesn't exist.. Please add one with Tag named 'Player'");
 
@@ -314,7 +314,8 @@ protected override void FSMFixedUpdate()
 				playerId;
 			// Bullets and grenades alike must carry a Grenade component, or this line throws.
 			playerId = collision.gameObject.GetComponent<Grenade>().playerId;
-			if(playerCharacter != null)
+			// Only the player's own grenades score for him.
+			if(playerCharacter != null && playerId == playerCharacter.playerId)
 			{
 				playerCharacter.score += gameDataRef.gameRule.HitPntBot;
 			}

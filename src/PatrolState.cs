@@ -72,8 +72,8 @@ public class PatrolState : FSMState
 	}
 
 	/// <summary>
-	/// A path that comes back with an error is dropped, and the index resets only when a new path
-	/// is accepted.
+	/// A path that comes back with an error is dropped and a path to a newly drawn waypoint is
+	/// asked for; the index resets only when a new path is accepted.
 	/// </summary>
 	public void OnPathComplete(Path p)
 	{
@@ -81,6 +81,11 @@ public class PatrolState : FSMState
 		{
 			curPathIndex = 0;
 			path = p;
+		}
+		else
+		{
+			FindNextPoint();
+			seeker.StartPath(npcTransform.position, destPos, OnPathComplete);
 		}
 	}
 

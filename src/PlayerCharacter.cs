@@ -227,7 +227,9 @@ public class PlayerCharacter : MonoBehaviour
 		if(collision.gameObject.tag == "Bullet" || collision.gameObject.tag == "Grenade")	
 		{
 
-			// At zero health further hits only replay the death animation and voice.
+			// Each bullet or grenade costs 5; from 100 that takes 20 hits to reach 0. The hit that
+			// reaches 0, and any later one, plays the death animation and voice.
+			if(health>0) health-=5;
 			if(health<=0) 
 			{
 				health = 0;
@@ -245,8 +247,6 @@ public class PlayerCharacter : MonoBehaviour
 			}
 			else
 			{
-				// Each bullet or grenade costs 5; from 100 that takes 20 hits to reach 0.
-				if(health>0) health-=5;
 				if(animator!=null)
 				{
 					if (!animator.GetCurrentAnimatorStateInfo(0).IsName("hit"))

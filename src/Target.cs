@@ -146,7 +146,8 @@ public class Target : MonoBehaviour
 		
 		MPPlayStateScene.currentRoomProperties["targetDamage" + targetId] = currentDamage;
 		
-		WarpClient.GetInstance().UpdateRoomProperties(PlayerPrefs.GetString("RoomId"), MPPlayStateScene.currentRoomProperties, null);
+		// Only this target's damage is sent, so other players' newer values stay.
+		WarpClient.GetInstance().UpdateRoomProperties(PlayerPrefs.GetString("RoomId"), new Dictionary<string, object> { { "targetDamage" + targetId, currentDamage } }, null);
 		
 		MPPlayStateScene.sendTargetHitMsgToOtherPlayers(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME));
 		

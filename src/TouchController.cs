@@ -16,7 +16,7 @@ public class TouchController : MonoBehaviour
 	private float normalizedSpeed;
 	private Animator animator;
 	private float movementOriginX, movementOriginY;
-	private int rightFingerID, leftFingerID;
+	private int rightFingerID = -1, leftFingerID = -1;
 	private Vector2 leftFingerCenter;
 	private Vector2 mDiff;
 	private bool canJump = true;
@@ -279,8 +279,8 @@ public class TouchController : MonoBehaviour
 				}
 			}
 
-			//Check for the movement of a touch
-			else if (touch.phase == TouchPhase.Moved)
+			//Check for the movement of a touch, or a finger held still (its delta is zero)
+			else if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
 			{
 
 				//Check which side of the screen the touch been on
@@ -325,9 +325,8 @@ public class TouchController : MonoBehaviour
 					//check the id to make sure
 					if (rightFingerID == touch.fingerId)
 					{
-						// Right-finger look delta is scaled by frame time, and it is only cleared
-						// when that finger ends, so a finger held still keeps turning by its last
-						// delta every frame.
+						// Right-finger look delta is scaled by frame time; a finger held still
+						// brings a zero delta and stops the turn.
 						rightFingerInput = touch.deltaPosition * Time.smoothDeltaTime;
 
 					}

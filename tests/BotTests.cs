@@ -98,6 +98,28 @@ public class BotTests
 	}
 
 	[Fact]
+	public void APatrolWhosePathFailsAsksForAnother() {
+		Random.InitState(1);
+		Play.NewGame();
+		Play.Player.transform.position = new Vector3(45, 1, -45);
+		GameObject[] points = GameObject.FindGameObjectsWithTag("WandarPoint");
+		NPCChickenController bot = Bots()[0];
+		PatrolState patrol = (PatrolState)bot.CurrentState;
+		// Inside a silo, where no path leads.
+		foreach (GameObject point in points) {
+			point.transform.position = new Vector3(0, 1, 10);
+		}
+		bot.transform.position = patrol.path.vectorPath.Last();
+		Play.Do("wait 0.5");
+		Assert.Null(patrol.path);
+		foreach (GameObject point in points) {
+			point.transform.position = new Vector3(0, 1, 25);
+		}
+		Play.Do("wait 0.5");
+		Assert.NotNull(patrol.path);
+	}
+
+	[Fact]
 	public void ABotChasesAtTheRulesSpeedDodgingASiloThenAttacksEveryTwoSecondsAndLosesHim() {
 		NPCChickenController bot = Bot(new Vector3(0.3f, 0.2f, 13), 180);
 		Play.Player.health = 1000;
@@ -142,7 +164,10 @@ public class BotTests
 		// 5 for the hit and the full 20 of a blast at his side, once for each of his two colliders
 		Assert.Equal(55, Play.Player.health);
 		Assert.Contains("Texture: healthStatus5\n", hud);
+		// The hit that takes the last 5 is the one that kills.
+		Play.Player.health = 5;
 		string lost = Play.Do("wait 6");
+		Assert.True(Play.Player.dieVoiceAS.isPlaying);
 		Assert.Contains("Texture: lostStateSplash", lost);
 		Assert.Contains("Button: Restart Level", lost);
 		Assert.Contains("Button: Go to Menu", lost);

@@ -35,8 +35,12 @@ public class LevelTests
 		Play.Do("touch 1 Began 200 200", "touch 1 Moved 200 300 0 100", "wait 0.5", "touch 1 Ended 200 300");
 		Assert.True(player.position.z > 2f);
 
-		Play.Do("touch 2 Began 900 400", "touch 2 Moved 950 400 50 0", "touch 2 Ended 950 400");
-		Assert.InRange(player.rotation.eulerAngles.y, 10f, 180f);
+		Play.Do("touch 2 Began 900 400", "touch 2 Moved 950 400 50 0", "touch 2 Stationary 950 400", "wait 0.2");
+		float yaw = player.rotation.eulerAngles.y;
+		Assert.InRange(yaw, 10f, 180f);
+		// The finger held still turns him no further.
+		Play.Do("touch 2 Stationary 950 400", "wait 0.5", "touch 2 Ended 950 400");
+		Assert.Equal(yaw, player.rotation.eulerAngles.y, 1);
 
 		Play.Do(Touches.Jump, "wait 0.2");
 		float first = player.position.y;
@@ -229,13 +233,16 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void EscapeAsksAndNoResumesWithTheCursorHidden() {
+	public void EscapeAsksAndNoResumesWithTheCursorHiddenInPlayAndShownOnTheWonScreen() {
 		Play.NewGame();
 		string asked = Play.Do("key Escape");
 		Assert.Contains("Label: Go Back to Main Menu? : ", asked);
 		Play.Do("click No");
 		Assert.False(Screen.showCursor);
 		Assert.DoesNotContain("Go Back", Play.Do("wait 0.1"));
+		Win();
+		Play.Do("key Escape", "click No");
+		Assert.True(Screen.showCursor);
 		Play.Do("key Escape");
 		Assert.Contains("Button: New Game", Play.Do("click Yes"));
 	}

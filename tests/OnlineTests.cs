@@ -15,10 +15,11 @@ public class OnlineTests
 	static int players;
 	static string Me;
 
-	// Online Arena, as a player of a name of his own (the game's online state outlives a start, as statics do).
+	// Online Arena, as a player of a name of his own, of up to three letters that the chat shows whole (the game's online
+	// state outlives a start, as statics do).
 	static string Arena() {
 		Play.Start();
-		Me = "Al" + ++players;
+		Me = "A" + ++players;
 		PlayerPrefs.SetString(SetupState.PLAYERNAME_PREFS_VARNAME, Me);
 		PlayerPrefs.Save();
 		Play.Menu(Play.prefs);
@@ -32,8 +33,9 @@ public class OnlineTests
 	}
 
 	// A second and a half into a match in Bob's room Arena1 (id 1), joined later with Join Match!, Bob playing.
-	static string Match() {
+	static string Match(int inputIF = 0) {
 		Arena();
+		PlayerPrefs.SetInt("InputIF", inputIF);
 		Play.Do("peer Bob create Arena1", "peer Bob set status_Bob PLAYING", "click Find a Room", "wait 5", "click Arena1 [JOIN]", "wait 1", "click emptyCheckbox");
 		Assert.Contains("---- HHLevel1MP\n", Play.Do("click Join Match!"));
 		Hud();
@@ -243,6 +245,33 @@ public class OnlineTests
 		Assert.NotNull(Bob);
 		Play.Do("peer Bob leave");
 		Assert.Null(Bob);
+	}
+
+	[Fact]
+	public void AHeldJumpSendsOneJumpMessage() {
+		Match(1);
+		string sent = Play.Do("hold Jump") + Play.Do("wait 0.2") + Play.Do("release Jump");
+		Assert.Single(Regex.Matches(sent, "chat from " + Me + ": JUMP_"));
+	}
+
+	[Fact]
+	public void ThePlayersScoreGoesToTheRoomWithoutTakingBackBobsNewerOne() {
+		Match();
+		Play.Do("peer Bob set score_Bob 100");
+		AppwarpInit.getInstance().StartCoroutine(AppwarpInit.getInstance().updateMyMPScore(50));
+		// Bob's new score comes after the game has read the room and before it writes its own.
+		Play.Do("wait 0.04", "peer Bob set score_Bob 150", "wait 0.5");
+		Dictionary<string, object> room = new Watcher().Room().getProperties();
+		Assert.Equal(150, Convert.ToInt32(room["score_Bob"]));
+		Assert.Equal(50, Convert.ToInt32(room["score_" + Me]));
+	}
+
+	[Fact]
+	public void AGoHeardInARoomLeftStartsNoMatchInTheNext() {
+		Arena();
+		Play.Do("peer Bob create Arena1", "click Find a Room", "wait 5", "click Arena1 [JOIN]", "wait 1", "peer Bob chat GO_MSG_1", "click Cancel");
+		Play.Do("peer Bob create Arena2", "click Find a Room", "wait 5", "click Arena2 [JOIN]", "wait 1");
+		Assert.Contains("Label: Game Lobby\n", Play.Do("click emptyCheckbox", "wait 0.1"));
 	}
 
 	[Fact]

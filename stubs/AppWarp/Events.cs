@@ -51,15 +51,17 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events {
 	}
 
 	public class RoomData {
-		string id, name;
+		string id, name, owner;
 		int maxUsers;
-		public RoomData(string id, string name, int maxUsers) {
+		public RoomData(string id, string name, string owner, int maxUsers) {
 			this.id = id;
 			this.name = name;
+			this.owner = owner;
 			this.maxUsers = maxUsers;
 		}
 		public string getId() { return id; }
 		public string getName() { return name; }
+		public string getRoomOwner() { return owner; }
 		public int getMaxUsers() { return maxUsers; }
 	}
 

@@ -158,7 +158,7 @@ namespace com.shephertz.app42.gaming.multiplayer.client {
 		public void CreateRoom(string roomName, string owner, int maxUsers, Dictionary<string, object> properties, int time) {
 			RoomData data = null;
 			if (Conn() == WarpResponseResultCode.SUCCESS) {
-				data = new RoomData((++Server.roomIds).ToString(), roomName, maxUsers);
+				data = new RoomData((++Server.roomIds).ToString(), roomName, owner, maxUsers);
 				Server.rooms.Add(new Room { data = data, properties = new Dictionary<string, object>(properties) });
 			}
 			Tell<ZoneRequestListener>(l => l.onCreateRoomDone(new RoomEvent(data == null ? WarpResponseResultCode.CONNECTION_ERROR : WarpResponseResultCode.SUCCESS, data)));

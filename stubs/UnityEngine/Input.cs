@@ -23,7 +23,7 @@ namespace UnityEngine {
 	public static class Input {
 		static HashSet<KeyCode> queued = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
-		static HashSet<string> buttons = new HashSet<string>();
+		static HashSet<string> buttons = new HashSet<string>(), lastButtons = new HashSet<string>();
 		static List<Touch> queuedTouches = new List<Touch>();
 		static Touch[] frameTouches = new Touch[0];
 
@@ -35,6 +35,8 @@ namespace UnityEngine {
 			return v;
 		}
 		public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
+		// Held this frame and not the one before.
+		public static bool GetButtonDown(string buttonName) { return buttons.Contains(buttonName) && !lastButtons.Contains(buttonName); }
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 
 		// Stand-in only: the key is down (and held) during the next frame.
@@ -52,6 +54,7 @@ namespace UnityEngine {
 			queuedTouches.Clear();
 		}
 		internal static void EndFrame() {
+			lastButtons = new HashSet<string>(buttons);
 			pressed.Clear();
 			frameTouches = new Touch[0];
 		}

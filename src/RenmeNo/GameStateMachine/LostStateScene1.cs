@@ -15,12 +15,10 @@ namespace RenmeNo.GameStateMachine {
             
         if (Application.loadedLevelName != "HHLevel0")
         {
-            // LoadLevel finishes on a later frame, so the Music lookup below still searches the
-            // scene that is closing.
+            // LoadLevel finishes at the end of the frame, so the music is muted in StateUpdate,
+            // once the hub scene is there.
             Application.LoadLevel("HHLevel0");
         }	        
-        // Throws if the scene has no object named Music.
-        GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
         if (GameData.enableSound) {
             manager.gameDataRef.loseSoundAS.Play();   
         }
@@ -28,6 +26,9 @@ namespace RenmeNo.GameStateMachine {
     }
     
 	public void StateUpdate() {
+        if (!Application.isLoadingLevel && GameObject.Find("Music") != null) {
+            GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
+        }
 	}
     
     public void ShowIt(){

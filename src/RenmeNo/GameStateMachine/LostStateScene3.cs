@@ -20,7 +20,6 @@ namespace RenmeNo.GameStateMachine
 			{
 				Application.LoadLevel ("HHLevel0");
 			}
-			GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
 			if(GameData.enableSound)
 			{
 				manager.gameDataRef.loseSoundAS.Play();
@@ -29,7 +28,11 @@ namespace RenmeNo.GameStateMachine
 		}
 		
 		public void StateUpdate(){
-			
+			// The hub scene loads at the end of the frame; its music is muted once it is there.
+			if(!Application.isLoadingLevel && GameObject.Find("Music") != null)
+			{
+				GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
+			}
 		}
 		
 		public void ShowIt(){

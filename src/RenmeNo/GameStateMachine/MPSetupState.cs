@@ -80,7 +80,7 @@ namespace RenmeNo.GameStateMachine
 
 		/// <summary>
 		/// Set when a GO_MSG for this room arrives; it only starts the match while the local player
-		/// is ready, and is reset once used.
+		/// is ready, and is reset once used and whenever a room is entered.
 		/// </summary>
 		public static bool gotGoMsg = false;
 		public static  ArrayList ownedRoomsList = null;
@@ -279,9 +279,9 @@ namespace RenmeNo.GameStateMachine
 					defineSessionParams = true;
 					showLobby = false;
 					
-					// Reuses the last room name; otherwise the ticks make the default name differ
-					// from earlier ones.
-					if (PlayerPrefs.HasKey ("RoomName")) {
+					// Reuses the last room name, unless leaving a room emptied it; otherwise the
+					// ticks make the default name differ from earlier ones.
+					if (PlayerPrefs.HasKey ("RoomName") && PlayerPrefs.GetString ("RoomName") != string.Empty) {
 						roomName = PlayerPrefs.GetString ("RoomName");
 					} else {
 						roomName = "Session_" + System.DateTime.UtcNow.Ticks;
@@ -339,6 +339,7 @@ namespace RenmeNo.GameStateMachine
 								
 								chatMsg = string.Empty;
 								readyToPlay = false;
+								gotGoMsg = false;
 								requestedRooms = false;
 								
 								// i is 1-based here because it is incremented before the buttons
@@ -373,6 +374,7 @@ namespace RenmeNo.GameStateMachine
 							
 							chatMsg = string.Empty;
 							readyToPlay = false;
+							gotGoMsg = false;
 							requestedRooms = false;
 							
 							callingFriend = string.Empty;
@@ -433,6 +435,7 @@ namespace RenmeNo.GameStateMachine
 								chatMsg = string.Empty;
 								showLobby = true;
 								readyToPlay = false;
+								gotGoMsg = false;
 
 								PlayerPrefs.SetString ("RoomName", roomName);
 								// The empty id makes the lobby show "Creating Game Room..." until

@@ -101,8 +101,9 @@ namespace RenmeNo.GameStateMachine {
 				if(GUI.Button(buttonRect, "No"))
 				{
 					showGUI = false;
-					// The cursor is hidden again because the play state hides it during play.
-					Screen.showCursor = false;
+					// The cursor is hidden again only in a play state, which hides it during play;
+					// the other screens take clicks.
+					Screen.showCursor = !(activeState is PlayStateScene || activeState is MPPlayStateScene);
 				}
 				
 			}
