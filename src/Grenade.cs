@@ -37,9 +37,9 @@ public class Grenade : MonoBehaviour {
 			Collider[] colliders = Physics.OverlapSphere (explosionPos, radius);
 			foreach (Collider hit in colliders) {
 				if (hit && hit.rigidbody)  {
-					if ((((Component)(hit.rigidbody)).gameObject.tag == "Player") &&  (playerId != playerCharacter.getPlayerId ()) ) {
+					if ((hit.rigidbody.gameObject.tag == "Player") &&  (playerId != playerCharacter.getPlayerId ()) ) {
 						{
-							Vector3 distVector = transform.position - ((Component)(playerCharacter)).gameObject.transform.position;
+							Vector3 distVector = transform.position - playerCharacter.gameObject.transform.position;
 							// Damage drops 2 per whole unit of distance: at 3.7 units, (int) gives
 							// 3, so the hit is 6 below full.
 							playerCharacter.health -= GameData.PLAYERHIT_FULLDAMAGE_DELTA - (int)(distVector.magnitude)*2;
@@ -50,16 +50,16 @@ public class Grenade : MonoBehaviour {
 					}
 					else
 						if (GameData.getInstance().isMultiPlayer)
-							if ((((Component)(hit.rigidbody)).gameObject.tag == "RemotePlayer") &&
-							   !((Object)(((Component)(hit.rigidbody)).gameObject)).name.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))	&&
+							if ((hit.rigidbody.gameObject.tag == "RemotePlayer") &&
+							   !hit.rigidbody.gameObject.name.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))	&&
 						     	playerName != null && playerName.Equals(PlayerPrefs.GetString(SetupState.PLAYERNAME_PREFS_VARNAME))
 						     )
 							{	
 							// Remote hits are sent only when this client threw the grenade and the
 							// target isn't its own name, so only the thrower's client reports
 							// them. Falloff is 3 per unit: at 2 units the hit is 6 below full.
-							string remoteSenderName = ((Object)(((Component)(hit.rigidbody)).gameObject)).name;
-							Vector3 distVector = transform.position - ((Component)(hit)).gameObject.transform.position;
+							string remoteSenderName = hit.rigidbody.gameObject.name;
+							Vector3 distVector = transform.position - hit.gameObject.transform.position;
 							AppwarpInit.getInstance().sendRemotePlayerHitMsgToOtherPlayers(GameData.REMOTEHIT_FULLDAMAGE_DELTA - (int)(distVector.magnitude)*3, 
 							                                                               remoteSenderName ,
 							                                                               playerName);

@@ -82,7 +82,7 @@ public class NPCChickenController : AdvancedFSM
 		shootRate = 2.0f;
 
 		fPGallina = getChildGameObject(gameObject, "GallinaBot");
-		animator = (Animator)fPGallina.GetComponent<Animator>();
+		animator = fPGallina.GetComponent<Animator>();
 
 		id = System.DateTime.UtcNow.Ticks;
 

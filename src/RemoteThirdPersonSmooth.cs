@@ -212,7 +212,7 @@ public class RemoteThirdPersonSmooth : MonoBehaviour
 
     private AudioSource AddAudio(AudioClip clip, bool loop, bool playAwake, float vol)
     {
-        AudioSource newAudio = gameObject.AddComponent<AudioSource>() as AudioSource;
+        AudioSource newAudio = gameObject.AddComponent<AudioSource>();
         newAudio.clip = clip;
         newAudio.loop = loop;
         newAudio.playOnAwake = playAwake;

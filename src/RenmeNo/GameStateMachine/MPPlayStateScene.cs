@@ -103,7 +103,7 @@ namespace RenmeNo.GameStateMachine
 				GameObject[] targetObjects = GameObject.FindGameObjectsWithTag("Target");
 				foreach (GameObject targetGO in targetObjects)
 				{
-					Target targetObj = (Target)targetGO.GetComponent<Target>();
+					Target targetObj = targetGO.GetComponent<Target>();
 					// Hashtable.Add throws if two targets share a targetId.
 					targets.Add(targetObj.targetId, targetObj);
 				}
@@ -144,8 +144,8 @@ namespace RenmeNo.GameStateMachine
 		{
 		    // Example: 125 seconds gives 2 and 5, shown as "2:05". Single-digit seconds get a
 		    // leading zero.
-		    int vMinutes = (int)(pTimeLeft / 60);
-		    int vSeconds = (int)(pTimeLeft % 60);
+		    int vMinutes = pTimeLeft / 60;
+		    int vSeconds = pTimeLeft % 60;
 
 		    if(vSeconds < 10)
 		    {
@@ -236,7 +236,7 @@ namespace RenmeNo.GameStateMachine
 			GameObject[] targetObjects = GameObject.FindGameObjectsWithTag("Target");
 			foreach (GameObject targetGO in targetObjects)
 			{
-				Target targetObj = (Target)targetGO.GetComponent<Target>();
+				Target targetObj = targetGO.GetComponent<Target>();
 				if(targetObj != null)
 				{
 					if(targetObj.targetId == targetId && !targetObj.destroyed)

@@ -79,7 +79,7 @@ namespace RenmeNo.GameStateMachine
 
             // Splits seconds into m:ss with a zero-padded seconds part, e.g. 75 gives "1:15" and
             // 65 gives "1:05".
-            int lMin = (int)(pTimeLeft / 60);
+            int lMin = pTimeLeft / 60;
 
             int lSec = (pTimeLeft % 60);
 

@@ -194,8 +194,8 @@ namespace RenmeNo.GameStateMachine
 					if(playerCharacter != null)
 					{
 						playerCharacter.score = 0;
-						playerCharacter.health = (int)GameData.maxHealth;
-						playerCharacter.ammo = (int)GameData.maxAmmo;
+						playerCharacter.health = GameData.maxHealth;
+						playerCharacter.ammo = GameData.maxAmmo;
 					}
 				
 					manager.gameDataRef.isMultiPlayer = false;
@@ -225,8 +225,8 @@ namespace RenmeNo.GameStateMachine
 							{
 								playerCharacter.score = 0;
 							}
-							playerCharacter.health = (int)GameData.maxHealth;
-							playerCharacter.ammo = (int)GameData.maxAmmo;
+							playerCharacter.health = GameData.maxHealth;
+							playerCharacter.ammo = GameData.maxAmmo;
 						}
 						
 						manager.gameDataRef.isMultiPlayer = false;
@@ -245,8 +245,8 @@ namespace RenmeNo.GameStateMachine
 						if(playerCharacter != null)
 						{
 							playerCharacter.score = 0;
-							playerCharacter.health = (int)GameData.maxHealth;
-							playerCharacter.ammo = (int)GameData.maxAmmo;
+							playerCharacter.health = GameData.maxHealth;
+							playerCharacter.ammo = GameData.maxAmmo;
 						}
 						
 						manager.gameDataRef.isMultiPlayer = true;
