@@ -303,20 +303,20 @@ public class AppwarpInit : MonoBehaviour
 	public void checkMatchEnd() {
 		Debug.Log("checkMatchEnd()");
 		
-		int counter=0;
+		int targetId=0;
 		int destroyedTargets=0;		
 		
 		Debug.Log("MPPlayStateScene.targets count : " + MPPlayStateScene.targets.Count);
 		
 		foreach(DictionaryEntry entry in MPPlayStateScene.targets) {		
-			counter = (int)entry.Key;
-			if(!MPPlayStateScene.currentRoomProperties.ContainsKey("targetDamage"+counter))
+			targetId = (int)entry.Key;
+			if(!MPPlayStateScene.currentRoomProperties.ContainsKey("targetDamage"+targetId))
 				continue;
 			Target target = (Target)entry.Value;
-			target.localDamage = Convert.ToSingle(MPPlayStateScene.currentRoomProperties["targetDamage"+counter]);
-			Debug.Log("target" + counter + ".localDamage : " + target.localDamage);
+			target.localDamage = Convert.ToSingle(MPPlayStateScene.currentRoomProperties["targetDamage"+targetId]);
+			Debug.Log("target" + targetId + ".localDamage : " + target.localDamage);
 			if(target.localDamage >= 100) {
-				MPPlayStateScene.destroyTarget(counter);
+				MPPlayStateScene.destroyTarget(targetId);
 				destroyedTargets++;
 			}
 		}

@@ -58,10 +58,10 @@ public class Grenade : MonoBehaviour {
 							// Remote hits are sent only when this client threw the grenade and the
 							// target isn't its own name, so only the thrower's client reports
 							// them. Falloff is 3 per unit: at 2 units the hit is 6 below full.
-							string remoteSenderName = hit.rigidbody.gameObject.name;
+							string hitPlayerName = hit.rigidbody.gameObject.name;
 							Vector3 distVector = transform.position - hit.gameObject.transform.position;
 							AppwarpInit.getInstance().sendRemotePlayerHitMsgToOtherPlayers(GameData.REMOTEHIT_FULLDAMAGE_DELTA - (int)(distVector.magnitude)*3, 
-							                                                               remoteSenderName ,
+							                                                               hitPlayerName ,
 							                                                               playerName);
 							AppwarpPlayer.getInstance().getCurrentPlayerCharacter().score += GameData.REMOTEHIT_SCORE_DELTA;
 							AppwarpInit.getInstance().StartCoroutine(AppwarpInit.getInstance().updateMyMPScore(AppwarpPlayer.getInstance().getCurrentPlayerCharacter().score));

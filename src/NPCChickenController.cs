@@ -369,8 +369,7 @@ protected override void FSMFixedUpdate()
 	/// </summary>
 	public float calculateBallsiticArcNormalizedRiser(Vector3 start, Vector3 target, float velocity)
 	{
-		float dist = velocity;
-		float velocityDist = dist * dist;
+		float velocitySquared = velocity * velocity;
 		float gravity = Mathf.Abs(Physics.gravity.y);
 		float deltaX = target.x - start.x;
 		float deltaZ = target.z - start.z;
@@ -384,7 +383,7 @@ protected override void FSMFixedUpdate()
 		}
 		
 		float deltaY = target.y - start.y;
-		float normRiser = ((velocityDist - Mathf.Sqrt(velocityDist * velocityDist - gravity * (gravity * horDist * horDist + 2 * deltaY * velocityDist)))/(gravity * horDist));
+		float normRiser = ((velocitySquared - Mathf.Sqrt(velocitySquared * velocitySquared - gravity * (gravity * horDist * horDist + 2 * deltaY * velocitySquared)))/(gravity * horDist));
 		float riser = normRiser * horDist;
 		return riser;
 	}

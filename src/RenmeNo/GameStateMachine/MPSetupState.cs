@@ -97,7 +97,7 @@ namespace RenmeNo.GameStateMachine
 		public bool isInRoom = false;
 		public bool notifiedReadyLobbyStatus = false;
 
-		public bool previousBool = false;
+		public bool previousReadyToPlay = false;
 
 		public static bool IamRoomCreator = false;
 
@@ -491,7 +491,7 @@ namespace RenmeNo.GameStateMachine
 
 							// Ready state is sent to the server only when the toggle changes, "OK"
 							// or "KO", not on every pass.
-							if (readyToPlay != previousBool){
+							if (readyToPlay != previousReadyToPlay){
 								notifiedReadyLobbyStatus = false;
 							}
 							if (readyToPlay) {
@@ -506,7 +506,7 @@ namespace RenmeNo.GameStateMachine
 									notifiedReadyLobbyStatus = true;
 								}
 							}
-							previousBool = readyToPlay;
+							previousReadyToPlay = readyToPlay;
 							GUI.TextArea (new Rect (20, 160, 550, 240), chatMsg);
 
 							chatMsgToSend = GUI.TextField (new Rect (20, 400, 550, 50), chatMsgToSend,50);
