@@ -13,7 +13,7 @@ public class PlayerCharacter : MonoBehaviour
 	public float speedY;
 
 	[HideInInspector]
-	public int health = 100;
+	public int health = GameData.maxHealth;
 
 	public PlayerCharacter()
 	{

@@ -138,9 +138,7 @@ public class Target : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 		
-		object currentDamageObj = MPPlayStateScene.currentRoomProperties["targetDamage" + targetId];
-		
-		float currentDamage = System.Convert.ToSingle(currentDamageObj);
+		float currentDamage = System.Convert.ToSingle(MPPlayStateScene.currentRoomProperties["targetDamage" + targetId]);
 		// Adds this hit to the shared total so damage from every player accumulates in the room.
 		currentDamage += damageDelta;
 		

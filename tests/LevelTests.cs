@@ -155,7 +155,6 @@ public class LevelTests
 		string level2 = Play.Do("click Next Level", "wait 1");
 		Assert.StartsWith("---- HHLevel2\n", level2);
 		Assert.Contains("Label: 2:00\n", level2);
-		int score = Play.Player.score;
 		PlayerPrefs.SetInt("PlayerScoreRecordLevel2", 10);
 		Win();
 		Assert.Equal(Play.Player.score, PlayerPrefs.GetInt("PlayerScoreRecordLevel2"));
