@@ -15,18 +15,18 @@ public static class Peers {
 	// True when the line was a `peer ...` or `drop` command, which it carries out.
 	public static bool Handle(string line, TextWriter output) {
 		Peers.output = output;
-		string[] w = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-		if (w.Length == 1 && w[0] == "drop") {
+		string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+		if (words.Length == 1 && words[0] == "drop") {
 			WarpClient.GetInstance().DropConnection();
 			return true;
 		}
-		if (w.Length == 0 || w[0] != "peer")
+		if (words.Length == 0 || words[0] != "peer")
 			return false;
 		try {
 			Peer p;
-			if (!peers.TryGetValue(w[1], out p))
-				peers[w[1]] = p = new Peer(w[1]);
-			p.Do(w[2], w.Length > 3 ? w[3] : "");
+			if (!peers.TryGetValue(words[1], out p))
+				peers[words[1]] = p = new Peer(words[1]);
+			p.Do(words[2], words.Length > 3 ? words[3] : "");
 			p.client.Update();
 		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) {
 			output.WriteLine("usage: peer NAME create ROOMNAME | join ROOM | chat TEXT | tell USER TEXT | set KEY VALUE | move X Y Z | leave");
@@ -65,7 +65,7 @@ public static class Peers {
 		}
 
 		public void Do(string command, string args) {
-			string[] a = args.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+			string[] words = args.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 			switch (command) {
 				case "create":
 					// The starting properties of the game's own rooms, which its match reads.
@@ -82,17 +82,17 @@ public static class Peers {
 					client.SendChat(args);
 					break;
 				case "tell":
-					client.sendPrivateChat(a[0], a[1]);
+					client.sendPrivateChat(words[0], words[1]);
 					break;
 				case "set":
 					int n;
 					double d;
-					object value = a[1];
-					if (int.TryParse(a[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+					object value = words[1];
+					if (int.TryParse(words[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
 						value = n;
-					else if (double.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+					else if (double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out d))
 						value = d;
-					client.UpdateRoomProperties(room, new Dictionary<string, object> { { a[0], value } }, null);
+					client.UpdateRoomProperties(room, new Dictionary<string, object> { { words[0], value } }, null);
 					break;
 				case "move":
 					// Laid out as AppwarpPlayer lays out its own: position, rotation, speed, camera position and
