@@ -26,8 +26,9 @@ namespace RenmeNo.GameStateMachine {
     }
     
 	public void StateUpdate() {
-        if (!Application.isLoadingLevel && GameObject.Find("Music") != null) {
-            GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
+        GameObject music = Application.isLoadingLevel ? null : GameObject.Find("Music");
+        if (music != null) {
+            music.GetComponent<AudioSource>().enabled = false;
         }
 	}
     

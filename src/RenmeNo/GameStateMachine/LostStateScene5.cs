@@ -29,9 +29,10 @@ namespace RenmeNo.GameStateMachine
 
 		public void StateUpdate(){
 			// The hub scene loads at the end of the frame; its music is muted once it is there.
-			if(!Application.isLoadingLevel && GameObject.Find("Music") != null)
+			GameObject music = Application.isLoadingLevel ? null : GameObject.Find("Music");
+			if(music != null)
 			{
-				GameObject.Find("Music").GetComponent<AudioSource>().enabled = false;
+				music.GetComponent<AudioSource>().enabled = false;
 			}
 		}
 		
